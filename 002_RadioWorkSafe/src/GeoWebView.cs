@@ -1,0 +1,35 @@
+using System;
+using Xamarin.Forms;
+
+namespace Eltera.WebAppWrapper
+{
+    /// <summary>
+    /// A web view whose site may use the device location; the platform renderer carries Pause and
+    /// Resume to the native view.
+    /// </summary>
+    public class GeoWebView : WebView
+    {
+        public event EventHandler Paused;
+        public event EventHandler Resumed;
+
+        public string Uri
+        {
+            set { Source = value; }
+        }
+
+        public void Pause()
+        {
+            Paused?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void Resume()
+        {
+            Resumed?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    public interface IWrapperNativeMethods
+    {
+        void CloseApp();
+    }
+}
