@@ -3,10 +3,7 @@ using Xamarin.Forms;
 
 namespace Eltera.WebAppWrapper
 {
-    /// <summary>
-    /// A web view whose site may use the device location; the platform renderer carries Pause and
-    /// Resume to the native view.
-    /// </summary>
+    /// <summary>A web view whose site may use the device location.</summary>
     public class GeoWebView : WebView
     {
         public event EventHandler Paused;

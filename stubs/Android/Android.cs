@@ -1,11 +1,11 @@
-// Stand-in for an Android device, for what the app calls of Mono.Android and for the Xamarin.Forms
-// Android platform: none of them runs on these machines. What the user would see is one line on
-// standard output; the device reads what the user does from standard input.
+// Stand-in for an Android device, Mono.Android and the Xamarin.Forms Android platform, which don't
+// run here: what the user would see is a line on standard output, what the user does a line of input.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Android.Content;
+using Android.Content.PM;
 using Android.OS;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -28,9 +28,7 @@ namespace Android
 
 namespace Android.Content
 {
-    public class Context
-    {
-    }
+    public class Context { }
 }
 
 namespace Android.Content.PM
@@ -43,16 +41,11 @@ namespace Android.Content.PM
 
 namespace Android.OS
 {
-    public class Bundle
-    {
-    }
+    public class Bundle { }
 
     public static class Build
     {
-        public static class VERSION
-        {
-            public static int SdkInt;
-        }
+        public static class VERSION { public static int SdkInt; }
     }
 
     public static class Process
@@ -69,12 +62,11 @@ namespace Android.OS
 
 namespace Android.App
 {
-    [AttributeUsage(AttributeTargets.Class)]
     public sealed class ActivityAttribute : Attribute
     {
         public string Label, Icon, Theme;
         public bool MainLauncher;
-        public Android.Content.PM.ConfigChanges ConfigurationChanges;
+        public ConfigChanges ConfigurationChanges;
     }
 
     public class Activity : Context
@@ -84,10 +76,7 @@ namespace Android.App
         protected virtual void OnResume() { }
         public virtual void OnBackPressed() { }
 
-        public void RequestPermissions(string[] permissions, int requestCode)
-        {
-            Console.WriteLine("permissions asked: " + string.Join(", ", permissions));
-        }
+        public void RequestPermissions(string[] permissions, int requestCode) => Console.WriteLine("permissions asked: " + string.Join(", ", permissions));
 
         // The device: args are the API level, then the permissions granted before the start.
         static void Main(string[] args)
@@ -115,10 +104,8 @@ namespace Android.Support.V4.Content
     {
         internal static string[] Granted;
 
-        public static Android.Content.PM.Permission CheckSelfPermission(Context context, string permission)
-        {
-            return Granted.Contains(permission) ? Android.Content.PM.Permission.Granted : Android.Content.PM.Permission.Denied;
-        }
+        public static Permission CheckSelfPermission(Context context, string permission) =>
+            Granted.Contains(permission) ? Permission.Granted : Permission.Denied;
     }
 }
 
@@ -131,10 +118,7 @@ namespace Android.Webkit
 
     public static class GeolocationPermissions
     {
-        public interface ICallback
-        {
-            void Invoke(string origin, bool allow, bool retain);
-        }
+        public interface ICallback { void Invoke(string origin, bool allow, bool retain); }
     }
 
     public class WebChromeClient
@@ -142,16 +126,12 @@ namespace Android.Webkit
         public virtual void OnGeolocationPermissionsShowPrompt(string origin, GeolocationPermissions.ICallback callback) { }
     }
 
-    /// <summary>A browser that fetches nothing but keeps its history.</summary>
     public class WebView
     {
         internal static WebView Shown;
         readonly List<string> history = new List<string>();
 
-        public WebView()
-        {
-            Shown = this;
-        }
+        public WebView() => Shown = this;
 
         public event Action PageFinished;
         public WebSettings Settings { get; } = new WebSettings();
@@ -205,7 +185,6 @@ namespace Xamarin.Forms.Platform.Android
 {
     using AWebView = global::Android.Webkit.WebView;
 
-    /// <summary>Answers the members of the platform services that the app reaches.</summary>
     public class AndroidPlatformServices : DispatchProxy
     {
         protected override object Invoke(MethodInfo method, object[] args)
@@ -225,18 +204,12 @@ namespace Xamarin.Forms.Platform.Android
 
     public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element
     {
-        public ElementChangedEventArgs(TElement newElement)
-        {
-            NewElement = newElement;
-        }
+        public ElementChangedEventArgs(TElement newElement) => NewElement = newElement;
 
         public TElement NewElement { get; }
     }
 
-    public interface IVisualElementRenderer : IRegisterable
-    {
-        void SetElement(VisualElement element);
-    }
+    public interface IVisualElementRenderer : IRegisterable { void SetElement(VisualElement element); }
 
     public class WebViewRenderer : IVisualElementRenderer
     {
@@ -244,10 +217,7 @@ namespace Xamarin.Forms.Platform.Android
 
         public AWebView Control { get; } = new AWebView();
 
-        public void SetElement(VisualElement element)
-        {
-            OnElementChanged(new ElementChangedEventArgs<WebView>((WebView)element));
-        }
+        public void SetElement(VisualElement element) => OnElementChanged(new ElementChangedEventArgs<WebView>((WebView)element));
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<WebView> e)
         {
@@ -272,16 +242,11 @@ namespace Xamarin.Forms.Platform.Android
                 alert.SetResult(Console.ReadLine() == alert.Accept);
             });
             foreach (var element in application.MainPage.Descendants())
-            {
                 Registrar.Registered.GetHandlerForObject<IVisualElementRenderer>(element, this)?.SetElement((VisualElement)element);
-            }
             application.SendStart();
         }
 
-        public override void OnBackPressed()
-        {
-            application.MainPage.SendBackButtonPressed();
-        }
+        public override void OnBackPressed() => application.MainPage.SendBackButtonPressed();
 
         protected override void OnPause()
         {
