@@ -7,6 +7,7 @@ using System.Reflection;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
+using Android.Support.V4.Content;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
@@ -35,7 +36,6 @@ namespace Android.Content.PM
 {
     public enum Permission { Denied = -1, Granted }
 
-    [Flags]
     public enum ConfigChanges { Orientation = 128 }
 }
 
@@ -82,7 +82,7 @@ namespace Android.App
         static void Main(string[] args)
         {
             Build.VERSION.SdkInt = int.Parse(args[0]);
-            Android.Support.V4.Content.ContextCompat.Granted = args.Skip(1).ToArray();
+            ContextCompat.Granted = args.Skip(1).ToArray();
             var launcher = typeof(Activity).Assembly.GetTypes().Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             var activity = (Activity)Activator.CreateInstance(launcher);
             activity.OnCreate(null);
@@ -209,9 +209,7 @@ namespace Xamarin.Forms.Platform.Android
         public TElement NewElement { get; }
     }
 
-    public interface IVisualElementRenderer : IRegisterable { void SetElement(VisualElement element); }
-
-    public class WebViewRenderer : IVisualElementRenderer
+    public class WebViewRenderer : IRegisterable
     {
         public WebViewRenderer(Context context) { }
 
@@ -242,7 +240,7 @@ namespace Xamarin.Forms.Platform.Android
                 alert.SetResult(Console.ReadLine() == alert.Accept);
             });
             foreach (var element in application.MainPage.Descendants())
-                Registrar.Registered.GetHandlerForObject<IVisualElementRenderer>(element, this)?.SetElement((VisualElement)element);
+                Registrar.Registered.GetHandlerForObject<WebViewRenderer>(element, this)?.SetElement((VisualElement)element);
             application.SendStart();
         }
 
