@@ -36,7 +36,7 @@ namespace Android.Content.PM
 {
     public enum Permission { Denied = -1, Granted }
 
-    public enum ConfigChanges { Orientation = 128 }
+    public enum ConfigChanges { Orientation = 128, ScreenSize = 1024 }
 }
 
 namespace Android.OS
@@ -93,6 +93,8 @@ namespace Android.App
                 else if (line == "resume") activity.OnResume();
                 else if (line == "back") activity.OnBackPressed();
                 else if (line.StartsWith("tap ")) Android.Webkit.WebView.Shown.LoadUrl(line.Substring(4));
+                else if (line == "rotate" && !launcher.GetCustomAttribute<ActivityAttribute>().ConfigurationChanges.HasFlag(ConfigChanges.Orientation | ConfigChanges.ScreenSize))
+                    (activity = (Activity)Activator.CreateInstance(launcher)).OnCreate(null);
             }
         }
     }
